@@ -53,7 +53,7 @@ public class GameTests
         Assert.Equal("Play", MainMenu_Controller.singleton.currentMenu.name);
         Assert.True(Vector3.Distance(camera.position, new Vector3(10, 1, -10)) < 0.1f);
         Assert.True(material.color.r > 0.29f && material.color.b < 0.11f);
-        Assert.NotEqual(portrait.x, Player.Find<PortraitParallax>("Portrait").transform.localPosition.x);
+        Assert.True(Math.Abs(portrait.x - Player.Find<PortraitParallax>("Portrait").transform.localPosition.x) > 0.1f);
         Run("press Escape");
         Assert.Equal("Main", MainMenu_Controller.singleton.currentMenu.name);
     }
@@ -102,7 +102,9 @@ public class GameTests
         Assert.Equal("Space", Text("Jump"));
         Assert.Equal("Settings", MainMenu_Controller.singleton.currentMenu.name);
         Run("click RebindSprint", "press LeftButton", "click RebindLeft", "press J");
+        Run("click RebindJump", "press LeftButton");
         Assert.Equal("LMB", Text("Sprint"));
+        Assert.Equal("Space", Text("Jump"));
         Assert.Equal("J", Text("Left"));
         Assert.Equal("D", Text("Right"));
     }
@@ -236,7 +238,12 @@ public class GameTests
         Assert.True(camera.transform.forward.y < -0.99f);
         Run("mouse -900 900", "hold W", "hold LeftShift", "wait 30");
         Assert.True(camera.camera.fieldOfView > 92);
-        Assert.NotEqual(Vector3.zero, camera.transform.localPosition);
+        var bob = Enumerable.Range(0, 10).Select(_ =>
+        {
+            Run("wait 1");
+            return camera.transform.localPosition.x;
+        }).ToArray();
+        Assert.True(bob.Min() < 0 && bob.Max() > 0);
         Assert.NotEqual(0, camera.rotationMod.y);
         Assert.Equal(Body.transform.position + new Vector3(0, 0.7f, 0), Player.Find<Camera_Holder>("CameraHolder").transform.position);
         Run("release W", "release LeftShift", "hold D", "wait 60", "release D", "press Space", "wait 20");
