@@ -226,7 +226,7 @@ public static class Player
         var bar = Obj("LoadingBar", loading.transform);
         var popUp = Obj("RebindPopUp", canvas.transform);
         Button("Play", ui, () => controller.ChangeMenu(1));
-        Button("Settings", ui, () => controller.ChangeMenu(2));
+        Button("Settings", ui, () => controller.ChangeMenu("Settings"));
         Button("Quit", ui, controller.QuitGame);
         Button("GameMode", ui, () => Level_Controller.singleton.GetGamemode(0));
         Button("Low", ui, () => settings.ChangeGraphicsLevel(0));

@@ -65,7 +65,7 @@ public class GameTests
         menu.ChangeMenu(3);
         menu.ChangeMenu(-1);
         Assert.Equal("Main", menu.currentMenu.name);
-        menu.ChangeMenu("Settings");
+        Run("click Settings");
         Assert.Equal("Settings", menu.currentMenu.name);
         Run("press Escape", "press Escape");
         Assert.Equal("Main", menu.currentMenu.name);
