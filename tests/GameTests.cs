@@ -86,7 +86,7 @@ public class GameTests
         Run("click RebindJump");
         Assert.NotNull(Player.Find<Transform>("RebindPopUp"));
         Run("press Q");
-        Assert.Equal("Jump: Q", "Jump: " + Text("Jump"));
+        Assert.Equal("Q", Text("Jump"));
         Assert.Null(Player.Find<Transform>("RebindPopUp"));
         Spawned();
         Run("press Space", "wait 5");

@@ -169,7 +169,7 @@ namespace UnityEngine.InputSystem
 
         public void ApplyBindingOverride(int bindingIndex, string path) => list[bindingIndex].overridePath = path;
 
-        public bool IsPressed() => actionMap.enabled && list.Any(b => InputSystem.FindControl(b.effectivePath)?.isPressed == true);
+        public bool IsPressed() => actionMap.enabled && list.Any(Down);
 
         public T ReadValue<T>() where T : struct
         {
@@ -185,7 +185,8 @@ namespace UnityEngine.InputSystem
             return (T)value;
         }
 
-        float Part(string part) => list.Any(b => b.name == part && InputSystem.FindControl(b.effectivePath)?.isPressed == true) ? 1 : 0;
+        float Part(string part) => list.Any(b => b.name == part && Down(b)) ? 1 : 0;
+        static bool Down(InputBinding binding) => InputSystem.FindControl(binding.effectivePath)?.isPressed == true;
 
         public string GetBindingDisplayString(int bindingIndex = 0)
         {

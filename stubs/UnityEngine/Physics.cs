@@ -93,7 +93,11 @@ namespace UnityEngine
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
-            Active(layerMask).Where(c => Vector3.Distance(position, N.Clamp(position, c.Box().min, c.Box().max)) <= radius).ToArray();
+            Active(layerMask).Where(c =>
+            {
+                var (min, max) = c.Box();
+                return Vector3.Distance(position, N.Clamp(position, min, max)) <= radius;
+            }).ToArray();
 
         internal static void Simulate(float dt)
         {
@@ -102,7 +106,11 @@ namespace UnityEngine
                 rb.velocity *= Mathf.Clamp01(1 - rb.drag * dt);
                 rb.transform.position += rb.velocity * dt;
                 var own = rb.GetComponent<Collider>();
-                foreach (var other in own == null ? new Collider[0] : Active(~0).Where(c => c != own).ToArray())
+                if (own == null)
+                {
+                    continue;
+                }
+                foreach (var other in Active(~0).Where(c => c != own).ToArray())
                 {
                     var (a, b) = own.Box();
                     var (c, d) = other.Box();
