@@ -236,11 +236,12 @@ public static class Player
         sensitivity.onValueChanged.AddListener(_ => settings.GetMouseSensitivityValue(sensitivity));
         var volume = Add<Slider>(Obj("Volume", ui), "current", 100f);
         volume.onValueChanged.AddListener(_ => settings.GetGameVolumeValue(volume));
+        var project = new InputActions();
         foreach (var (label, action, negative) in new[] { ("Forward", "Vertical", false), ("Backward", "Vertical", true), ("Left", "Horizontal", true), ("Right", "Horizontal", false), ("Jump", "Jump", false), ("Sprint", "Sprint", false) })
         {
             var key = Obj(label, ui);
             key.tag = "KeybindUI";
-            var keybind = Add<KeybindUI>(key, "txt", Add<TMP_Text>(key), "actionRef", InputActionReference.Create(UserSettings.input.FindAction(action)), "isNegativeBinding", negative);
+            var keybind = Add<KeybindUI>(key, "txt", Add<TMP_Text>(key), "actionRef", InputActionReference.Create(project.FindAction(action)), "isNegativeBinding", negative);
             Button("Rebind" + label, key.transform, () => settings.StartRebind(keybind));
         }
         Add<MainMenu_VisualController>(canvas, "currentGraphicsSetting", Text("Graphics", ui), "mouseSensitivity", Text("SensitivityValue", ui), "gameVolume", Text("VolumeValue", ui),

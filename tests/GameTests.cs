@@ -226,6 +226,9 @@ public class GameTests
         var camera = other.transform.parent.GetComponentInChildren<Camera_Controller>();
         Assert.False(camera.camera.enabled || camera.GetComponent<AudioListener>().enabled || camera.enabled);
         Assert.Equal(Quaternion.identity, camera.transform.rotation);
+        Level_Controller.singleton.LoadScene("MainMenu");
+        Run("wait 3", "press Space");
+        Assert.DoesNotContain("MissingReferenceException", output.ToString());
     }
 
     [Fact]

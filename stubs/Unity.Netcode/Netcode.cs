@@ -43,6 +43,10 @@ namespace Unity.Netcode
     {
         public NetworkManager NetworkManager => NetworkManager.Singleton;
         public bool IsOwner => GetComponentInParent<NetworkObject>().IsOwner;
+
+        public virtual void OnDestroy()
+        {
+        }
     }
 
     public class ServerRpcAttribute : System.Attribute

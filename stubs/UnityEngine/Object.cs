@@ -181,6 +181,10 @@ namespace UnityEngine
 
         void Drop()
         {
+            foreach (var m in components.OfType<MonoBehaviour>().Where(m => m.awoken))
+            {
+                Engine.Send(m, "OnDestroy");
+            }
             destroyed = true;
             foreach (var c in components)
             {
@@ -277,6 +281,13 @@ namespace UnityEngine
             parent?.children.Remove(this);
             parent = p;
             p?.children.Add(this);
+        }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
         }
     }
 

@@ -20,10 +20,18 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity;
+        Vector3 current;
         public float drag;
         public bool isKinematic;
         public RigidbodyInterpolation interpolation;
+
+        public Vector3 velocity
+        {
+            get => Alive().current;
+            set => Alive().current = value;
+        }
+
+        Rigidbody Alive() => destroyed ? throw new MissingReferenceException("The object of type 'Rigidbody' has been destroyed but you are still trying to access it.") : this;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {

@@ -77,7 +77,7 @@ public class UserSettings : MonoBehaviour
         input.MenuKeybinds.Disable();
         OnRebindStart?.Invoke();
 
-        InputAction action = actionRef.action;
+        InputAction action = input.FindAction(actionRef.action.name);
 
         StartCoroutine(SetKeybindRoutine(action, keybindUI, keybindUI.isNegativeBinding));
         #endregion

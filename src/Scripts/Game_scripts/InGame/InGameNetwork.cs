@@ -19,11 +19,11 @@ public class InGameNetwork : NetworkBehaviour
 
     public void SpawnPlayer(ulong clientId)
     {
-        SpawnPlayer_ServerRpc(clientId);
+        SpawnPlayer_ServerRpc(clientId, UserSettings.playerClass);
     }
 
     [ServerRpc(RequireOwnership = false)]
-    void SpawnPlayer_ServerRpc(ulong clientId, ServerRpcParams rpcParams = default)
+    void SpawnPlayer_ServerRpc(ulong clientId, Classes playerClass, ServerRpcParams rpcParams = default)
     {
         var network = NetworkManager;
         
@@ -34,7 +34,7 @@ public class InGameNetwork : NetworkBehaviour
 
         var spawnPoint = FindSafeSpawnPoint();
 
-        GameObject player = Instantiate(InGameManager.singleton.playerPrefabs[(int)UserSettings.playerClass], Vector3.zero, Quaternion.identity);
+        GameObject player = Instantiate(InGameManager.singleton.playerPrefabs[(int)playerClass], Vector3.zero, Quaternion.identity);
         player.GetComponent<NetworkObject>().SpawnWithOwnership(clientId);
 
         player.GetComponent<Player_Handler>().SpawnInit_ClientRpc(spawnPoint.position);

@@ -68,6 +68,12 @@ public class Movement_Controller : NetworkBehaviour
         inputActions.UserKeybinds.Jump.performed += Jumps;
     }
 
+    public override void OnDestroy()
+    {
+        inputActions.UserKeybinds.Jump.performed -= Jumps;
+        base.OnDestroy();
+    }
+
     public void Init(Vector3 pos)
     {
         transform.position = pos;
