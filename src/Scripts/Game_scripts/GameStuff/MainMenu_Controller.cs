@@ -40,7 +40,7 @@ public class MainMenu_Controller : MonoBehaviour
         input = UserSettings.input;
 
         StartCoroutine(Initialize_Routine());
-        input.MenuKeybinds.Back.performed += (CreateTextureOptions) => { ReturnTePrevMenu(); };
+        input.MenuKeybinds.Back.performed += (context) => { ReturnToPrevMenu(); };
 
         input.MenuKeybinds.Enable();
     }
@@ -61,7 +61,7 @@ public class MainMenu_Controller : MonoBehaviour
         Level_Controller.singleton.LoadScene(sceneName);
     }
 
-    void ReturnTePrevMenu()
+    void ReturnToPrevMenu()
     {
         if (currentMenu.prevMenuID != -1) 
         {  
@@ -76,11 +76,11 @@ public class MainMenu_Controller : MonoBehaviour
         OnMenuChanged?.Invoke(this, new OnMenuChange_EventArgs(currentMenu));
     }
 
-    public void ChangeMenu(string i)
+    public void ChangeMenu(string menuName)
     {
         foreach (var newMenu in menus)
         {
-            if(i == newMenu.name)
+            if(menuName == newMenu.name)
             {
                 currentMenu = newMenu;
                 OnMenuChanged?.Invoke(this, new OnMenuChange_EventArgs(newMenu));
