@@ -39,8 +39,8 @@ public static class Player
         running = true;
         Application.quitting -= Quit;
         Application.quitting += Quit;
-        ServicesSetup.OnServicesSingedIn -= SignedIn;
-        ServicesSetup.OnServicesSingedIn += SignedIn;
+        ServicesSetup.OnServicesSignedIn -= SignedIn;
+        ServicesSetup.OnServicesSignedIn += SignedIn;
         SceneManager.scenesInBuild = new[] { "Boot", "MainMenu", "Map_idk" };
         SceneManager.build = Build;
         SceneManager.LoadScene("Boot");

@@ -12,7 +12,7 @@ public class ServicesSetup : MonoBehaviour
 {
     public delegate void ReturnEmpty_Delegate();
     public delegate void ReturnString_Delegate(string joinCode);
-    public static event ReturnEmpty_Delegate OnServicesSingedIn;
+    public static event ReturnEmpty_Delegate OnServicesSignedIn;
     public static event ReturnEmpty_Delegate OnRelayJoinFailed;
     public static event ReturnEmpty_Delegate OnRelayJoinStarted;
     public static event ReturnString_Delegate OnRelayJoined;
@@ -33,7 +33,7 @@ public class ServicesSetup : MonoBehaviour
         DontDestroyOnLoad(gameObject); 
 
         await UnityServices.InitializeAsync();
-        AuthenticationService.Instance.SignedIn += () => { OnServicesSingedIn?.Invoke(); };
+        AuthenticationService.Instance.SignedIn += () => { OnServicesSignedIn?.Invoke(); };
         await AuthenticationService.Instance.SignInAnonymouslyAsync();
 
 
