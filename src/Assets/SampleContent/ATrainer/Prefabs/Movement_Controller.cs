@@ -247,8 +247,8 @@ public class Movement_Controller : NetworkBehaviour
 
         if (jumpTimer < 0)
         {
-            float y = inputActions.UserKeybinds.Horizontal.ReadValue<float>();
-            if (wallRayIndex == 0 ? y == 1 : y == -1)
+            float horizontal = inputActions.UserKeybinds.Horizontal.ReadValue<float>();
+            if (wallRayIndex == 0 ? horizontal == 1 : horizontal == -1)
             {
                 StopWallrun(false);
                 rb.AddForce(wallHit.normal * 2f, ForceMode.Impulse);
@@ -256,7 +256,7 @@ public class Movement_Controller : NetworkBehaviour
         }
     }
 
-    void StopWallrun(bool v)
+    void StopWallrun(bool jumpOff)
     {
         _gravity = gravity;
 
@@ -264,7 +264,7 @@ public class Movement_Controller : NetworkBehaviour
             currentState = 1;
         else
             currentState = 2;
-        if (v)
+        if (jumpOff)
         {
             cooldownTimer = cooldownTime;
             rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z) + wallHit.normal * states[currentState].jump + Vector3.up * states[currentState].jump;
