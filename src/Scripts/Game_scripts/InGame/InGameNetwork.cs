@@ -25,9 +25,7 @@ public class InGameNetwork : NetworkBehaviour
     [ServerRpc(RequireOwnership = false)]
     void SpawnPlayer_ServerRpc(ulong clientId, Classes playerClass, ServerRpcParams rpcParams = default)
     {
-        var network = NetworkManager;
-        
-        if (network == null || !network.IsListening) { return; }
+        if (NetworkManager == null || !NetworkManager.IsListening) { return; }
 
         ulong senderId = rpcParams.Receive.SenderClientId;
         if (senderId != clientId && senderId != NetworkManager.ServerClientId) { return; }
